@@ -183,9 +183,9 @@ namespace lanteNex
 		{
 			get {
 				string strPath = System.Environment.GetFolderPath( Environment.SpecialFolder.ApplicationData );
-				if( !strPath.EndsWith( "\\" ) )
-					strPath += "\\";
-				strPath += "lanteNexV5\\";
+				if( !strPath.EndsWith( Path.DirectorySeparatorChar.ToString() ) )
+					strPath += Path.DirectorySeparatorChar;
+				strPath += "lanteNexV5" + Path.DirectorySeparatorChar;
 				return strPath;
 			}
 		}
@@ -193,9 +193,9 @@ namespace lanteNex
 		{
 			get {
 				string strPath = System.Environment.GetFolderPath( Environment.SpecialFolder.ApplicationData );
-				if( !strPath.EndsWith( "\\" ) )
-					strPath += "\\";
-				strPath += "lanteNex\\";
+				if( !strPath.EndsWith( Path.DirectorySeparatorChar.ToString() ) )
+					strPath += Path.DirectorySeparatorChar;
+				strPath += "lanteNex" + Path.DirectorySeparatorChar;
 				return strPath;
 			}
 		}
@@ -211,7 +211,7 @@ namespace lanteNex
 
 		public static string ApplicationDataLocalizationPath
 		{
-			get { return ApplicationDataPath + "Localization\\"; }
+			get { return ApplicationDataPath + "Localization" + Path.DirectorySeparatorChar; }
 		}
 		public static string ApplicationDataCachePath
 		{
