@@ -756,7 +756,7 @@ namespace lanteNex
 			string[] languages = this.Languages;
 			if( languages != null ) {
 				// For Translate From
-				StedySoft.SenseSDK.SensePanelComboItem.Item siComboFrom = new StedySoft.SenseSDK.SensePanelComboItem.Item( LocalizationText[ 37 ] , "" );
+				StedySoft.SenseSDK.SensePanelComboItem.Item siComboFrom = new StedySoft.SenseSDK.SensePanelComboItem.Item( LocalizationText[ 22 ] , "" );
 				Invoke( new AddComboItemThreadDelegate( AddComboItemThread ) , new object[]{ siComboFrom , senseComboxFrom } );
 				siComboLanguageDefaultSelectFrom_Firts = siComboFrom;
 
