@@ -54,9 +54,15 @@ namespace lanteNex.Tests
 
         public void WaitForLoad()
         {
+            WaitFor(() => Loaded(Form));
+        }
+
+        /// <summary> The main window or the options screen has its services and languages in. </summary>
+        public static bool Loaded(Form form)
+        {
             // LoadDataThread hooks the service combo's event last, after the languages are in.
             FieldInfo hook = typeof(SensePanelComboItem).GetField("OnSelectedIndexChanged", BindingFlags.Instance | BindingFlags.NonPublic);
-            WaitFor(() => hook.GetValue(Combo("senseComboxServices")) != null && !Get<bool>("isLoadingData"));
+            return hook.GetValue(Field<SensePanelComboItem>(form, "senseComboxServices")) != null && !Field<bool>(form, "isLoadingData");
         }
 
         public static void WaitFor(Func<bool> done, int seconds = 30)
@@ -72,7 +78,12 @@ namespace lanteNex.Tests
 
         public T Get<T>(string field)
         {
-            return (T)Form.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Form);
+            return Field<T>(Form, field);
+        }
+
+        public static T Field<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }
 
         public SensePanelComboItem Combo(string field) { return Get<SensePanelComboItem>(field); }

@@ -244,7 +244,9 @@ namespace lanteNex.SenseUI
 
             // Combo contents come from a worker thread so the form can show before they are
             // filled. The height handlers are attached after this start, and the seeding done
-            // above raises none of them.
+            // above raises none of them. The thread Invokes on this form at once, so its handle is
+            // made first.
+            CreateHandle();
             new Thread(new ThreadStart(LoadDataThread)).Start();
 
             senseNumericInputHeight.OnValueChanged += new SensePanelNumericItem.ValueChangedEventHandler(senseNumericInputHeight_OnValueChanged);
