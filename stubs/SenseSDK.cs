@@ -254,7 +254,9 @@ namespace StedySoft.SenseSDK
 
         public string SelectedText { get { return textbox.SelectedText; } }
         public int SelectionStart { get { return textbox.SelectionStart; } set { textbox.SelectionStart = value; } }
-        public int SelectionLength { get { return textbox.SelectionLength; } }
+        // Mono's multi-line TextBox miscounts line breaks in SelectionLength; the device's item
+        // reports the length of the selected text.
+        public int SelectionLength { get { return textbox.SelectedText.Length; } }
 
         public void SelectAll()
         {

@@ -63,6 +63,17 @@ namespace lanteNex.Tests
                 main.Click("menuItemTextboxInputSelAll_Click");
                 Assert.Equal("hello", input.SelectedText);
 
+                string twoLines = "uno" + Environment.NewLine + "dos";
+                input.Text = twoLines;
+                main.Click("menuItemTextboxInputSelAll_Click");
+                main.Click("menuItemTextboxInputCut_Click");
+                Assert.Equal("", input.Text);
+                Assert.Equal(twoLines, Clipboard.GetDataObject().GetData(typeof(string)));
+                input.Text = "a" + Environment.NewLine + "b";
+                main.Click("menuItemTextboxInputSelAll_Click");
+                main.Click("menuItemTextboxInputPaste_Click");
+                Assert.Equal(twoLines, input.Text);
+
                 input.Text = "";
                 input.Paste("typed");
                 main.Click("contextMenuTextboxInput_Popup");
