@@ -76,6 +76,9 @@ namespace lanteNex.Tests
                     MainWindow.Select(Item<SensePanelComboItem>(options, "senseComboxUILanguage"), "Test");
                     Item<SensePanelOnOffItem>(options, "senseOnOffPlayWMP").Status = ItemStatus.Off;
                     Item<SensePanelOnOffItem>(options, "senseOnOffFullScreen").Status = ItemStatus.Off;
+                    SensePanelOnOffItem left2Right = Item<SensePanelOnOffItem>(options, "senseOnOffLeft2Right");
+                    Assert.Same(Item<SenseListControl>(options, "senseListCtrl"), left2Right.Parent);
+                    left2Right.Status = ItemStatus.Off;
                     Item<SensePanelTrackbarItem>(options, "senseTrackbarInputHeight").Value = 50;
                     Item<SensePanelNumericItem>(options, "senseNumericOutputHeight").Value = 25;
                     Close(options, "menuItemOK");
@@ -84,7 +87,7 @@ namespace lanteNex.Tests
 
                 string[] saved = File.ReadAllLines(MainWindow.OptionsFile);
                 foreach (string option in new[] { "DefaultService:GOOGLE", "DefaultFromLang:es", "DefaultToLang:en", "UILanguage:Test",
-                    "PlaySoundWithWMP:False", "FullScreen:False", "TextboxInputHeight:420", "TextboxOutputHeight:230" })
+                    "PlaySoundWithWMP:False", "FullScreen:False", "Left2Right:False", "TextboxInputHeight:420", "TextboxOutputHeight:230" })
                 {
                     Assert.Contains(option, saved);
                 }

@@ -188,6 +188,7 @@ namespace lanteNex.SenseUI
             {
                 senseOnOffLeft2Right.Status = ItemStatus.Off;
             }
+            senseListCtrl.AddItem(senseOnOffLeft2Right);
 
             senseOnOffFullScreen = new SensePanelOnOffItem("UIOptionsFullScreen");
             senseOnOffFullScreen.PrimaryText = FormMainSenseUI.LocalizationText[35];
@@ -476,8 +477,9 @@ namespace lanteNex.SenseUI
             }
             else if (serviceItem !=null)
             {
-                LoadLanguagesThread();
+                // The fallback service is selected first, so its languages are the ones loaded.
                 this.Invoke(new SetSelectComboItemThreadDelegate(SetSelectComboItemThread), serviceItem, senseComboxServices);
+                LoadLanguagesThread();
             }
 
             // add event
