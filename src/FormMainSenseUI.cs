@@ -71,7 +71,7 @@ namespace lanteNex
 		public string[] TranslatorServices
 		{
 			// Order of lookup: memory, then the file cache, then the web service. If all of these
-			// fail, a fixed two-entry list is used and also written to the cache.
+			// fail or give no list, a fixed two-entry list is used and also written to the cache.
 			get {
 				if( mTranslatorServices != null ) {
 					return mTranslatorServices;
@@ -83,14 +83,17 @@ namespace lanteNex
 					if( services == null ) {
 						lanteNex.Translator.Translator translator = TranslatorWebservice;
 						services = translator.Services();
+						translator.Dispose();
 						// The file cache is only written when the list has more than one service,
 						// so a degenerate answer is not kept.
 						if( services != null && services.Length > 1 ) {
 							cache.TranslatorServices = services;
 						}
 					}
-					mTranslatorServices = services;
-					return services;
+					if( services != null ) {
+						mTranslatorServices = services;
+						return services;
+					}
 				} catch( Exception ) {
 				}
 
@@ -142,10 +145,11 @@ namespace lanteNex
 								}
 							}
 						}
+						translator.Dispose();
 					}
 
 					// Save to Member cache
-					languagesMemCache.Add( TranslatorService , langs );
+					languagesMemCache[ TranslatorService ] = langs;
 					return langs;
 				} catch( Exception ) {
 				}
@@ -244,7 +248,7 @@ namespace lanteNex
 		private void menuItemExit_Click( object sender , System.EventArgs e )
 		{
 			// Wait task for Close
-			int loop = 0; while( ( isLoadingData ) && ( loop < 10 ) ) { Thread.Sleep ( 200 ); loop++; }
+			int loop = 0; while( ( isLoadingData ) && ( loop < 10 ) ) { Application.DoEvents(); Thread.Sleep ( 200 ); loop++; }
 			if( isLoadingData ) {
 				return;
 			}
@@ -907,6 +911,10 @@ namespace lanteNex
 					}
 				} catch( Exception except ) {
 					senseTextboxOutput.Text = except.Message;
+					senseTextboxInput.Enabled = true;
+					senseButtonTranslate.Text = LocalizationText[ 13 ];
+					senseDividerOutput.Visible = true;
+					senseTextboxOutput.Visible = true;
 					lock( lockObj ) {
 						try {
 							mTranslateTranslator.Dispose();
@@ -938,7 +946,7 @@ namespace lanteNex
 
 				// Status
 				if( strText != null && strText.Length > 0 ) {
-					// Each Invoke runs synchronously and in order, so the shared index adds a
+					// Each BeginInvoke runs on the UI thread in order, so the shared index adds a
 					// newline before every line except the first. For the results "a", "b" the
 					// output becomes "a", a newline, then "b".
 					int index = 0;
@@ -946,7 +954,7 @@ namespace lanteNex
 						// Only spaces and line feeds are trimmed, so the lines are joined with
 						// exactly one Environment.NewLine.
 						string sTemp = temp.Trim( new Char[]{ ' ' , '\n' } );
-						Invoke( new MethodInvoker( delegate() {
+						BeginInvoke( new MethodInvoker( delegate() {
 							if( index > 0 ) {
 								senseTextboxOutput.Text = string.Concat( senseTextboxOutput.Text , Environment.NewLine );
 							}
@@ -956,7 +964,7 @@ namespace lanteNex
 					}
 				}
 				
-				Invoke( new MethodInvoker( delegate() {
+				BeginInvoke( new MethodInvoker( delegate() {
 					senseTextboxInput.Enabled = true;
 					senseButtonTranslate.Text = LocalizationText[ 13 ];
 					if( senseTextboxOutput.Text.Length > 0 ) {
@@ -969,13 +977,15 @@ namespace lanteNex
 						senseTextboxOutput.Textbox.Focus();
 					}
 					senseListCtrl.Invalidate();
-				} ) );
 
-                try {
-                        mTranslateTranslator.Dispose();
-                    } catch {}
-                    mTranslateTranslator = null;
-				    mTranslateIAsyncResult = null;
+					lock( lockObj ) {
+						try {
+							mTranslateTranslator.Dispose();
+						} catch {}
+						mTranslateTranslator = null;
+						mTranslateIAsyncResult = null;
+					}
+				} ) );
 			}
 			} catch {}
 		}
@@ -1288,7 +1298,9 @@ namespace lanteNex
 				string strService = TranslatorService;
 
 				// Get generated sound URL
-				string strSoundURL = TranslatorWebservice.Speak( strService , text , lang );
+				lanteNex.Translator.Translator translator = TranslatorWebservice;
+				string strSoundURL = translator.Speak( strService , text , lang );
+				translator.Dispose();
 				if( !string.IsNullOrEmpty( strSoundURL ) ) {
 					try {
 						// Datas ApplicationDataPath

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
 using StedySoft.SenseSDK;
 using Xunit;
 
@@ -26,6 +29,36 @@ namespace lanteNex.Tests
                 Assert.Equal(new[] { "English", "Spanish" }, MainWindow.Texts(main.Combo("senseComboxTo")));
                 Assert.Equal("en", main.Combo("senseComboxFrom").SelectedItem.Value);
                 Assert.Equal("es", main.Combo("senseComboxTo").SelectedItem.Value);
+            }
+
+            // A service that answers with no service list leaves the built-in two.
+            using (new MainWindow())
+            using (HttpListener service = new HttpListener())
+            {
+                service.Prefixes.Add("http://*:8082/");
+                service.Start();
+                service.BeginGetContext(call =>
+                {
+                    HttpListenerResponse response = service.EndGetContext(call).Response;
+                    byte[] body = Encoding.UTF8.GetBytes("<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>"
+                        + "<ServicesResponse xmlns=\"http://translator-service.example/v5/\"/></soap:Body></soap:Envelope>");
+                    response.ContentType = "text/xml; charset=utf-8";
+                    response.OutputStream.Write(body, 0, body.Length);
+                    response.Close();
+                }, null);
+                IWebProxy proxy = WebRequest.DefaultWebProxy;
+                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:8082/");
+                try
+                {
+                    using (FormMainSenseUI form = new FormMainSenseUI())
+                    {
+                        Assert.Equal(new[] { "BING", "GOOGLE" }, form.TranslatorServices);
+                    }
+                }
+                finally
+                {
+                    WebRequest.DefaultWebProxy = proxy;
+                }
             }
         }
 
@@ -60,6 +93,20 @@ namespace lanteNex.Tests
                 DateTime end = DateTime.Now.AddSeconds(2);
                 MainWindow.WaitFor(() => DateTime.Now > end);
                 Assert.Equal("", output.Text);
+
+                // A press while the answer comes in, with the window busy, is ignored and the answer shown.
+                main.Press("senseButtonTranslate");
+                IAsyncResult call = main.Get<IAsyncResult>("mTranslateIAsyncResult");
+                while (!call.IsCompleted) Thread.Sleep(20);
+                Thread.Sleep(500);
+                Thread window = Thread.CurrentThread;
+                using (new Timer(state => window.Interrupt(), null, 10000, Timeout.Infinite))
+                {
+                    main.Press("senseButtonTranslate");
+                }
+                MainWindow.WaitFor(() => main.Textbox("senseTextboxInput").Enabled);
+                Assert.Equal("Hola", output.Text);
+                Assert.Null(main.Get<object>("mTranslateTranslator"));
 
                 MainWindow.Select(main.Combo("senseComboxTo"), "English");
                 Translate(main, "Hello");
