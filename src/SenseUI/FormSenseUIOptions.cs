@@ -83,8 +83,8 @@ namespace lanteNex.SenseUI
             this.Menu = this.mainMenuMain;
             this.Name = "FormSenseUIOptions";
             this.Text = "jaltaVex Translator :: Options";
-            this.Closed += new System.EventHandler(this.FormMainSenseUI_Closed);
-            this.Closing += new System.ComponentModel.CancelEventHandler(this.FormMainSenseUI_Closing);
+            this.Closed += new System.EventHandler(this.FormSenseUIOptions_Closed);
+            this.Closing += new System.ComponentModel.CancelEventHandler(this.FormSenseUIOptions_Closing);
             this.ResumeLayout(false);
         }
 
@@ -641,7 +641,7 @@ namespace lanteNex.SenseUI
             Close();
         }
 
-        private void FormMainSenseUI_Closing(object sender, CancelEventArgs e)
+        private void FormSenseUIOptions_Closing(object sender, CancelEventArgs e)
         {
             // Closing waits for any load to finish, because the worker thread still Invokes on
             // this form and its combos.
@@ -750,7 +750,7 @@ namespace lanteNex.SenseUI
             }
         }
 
-        private void FormMainSenseUI_Closed(object sender, EventArgs e)
+        private void FormSenseUIOptions_Closed(object sender, EventArgs e)
         {
             // The control is disposed here and nulled, so the Closing handler's null check is
             // skipped if it runs again.
