@@ -352,16 +352,16 @@ namespace lanteNex.SenseUI
             // Maps a pixel height onto 0..100 across the 40..800 range of 760 px. For example, 420
             // px gives (380 * 100) / 760 = 50. Integer division truncates, and heights outside the
             // range clamp to 0 or 100.
-            int val2 = (val - textboxHeightMin) * 100 / (textboxHeightMax - textboxHeightMin);
-            if (val2 < 0)
+            int per = (val - textboxHeightMin) * 100 / (textboxHeightMax - textboxHeightMin);
+            if (per < 0)
             {
-                val2 = 0;
+                per = 0;
             }
-            else if (val2 > 100)
+            else if (per > 100)
             {
-                val2 = 100;
+                per = 100;
             }
-            return val2;
+            return per;
         }
 
         private int TextboxHeightPixel(int per)
@@ -567,38 +567,38 @@ namespace lanteNex.SenseUI
                 {
                     // Each entry is expected as "code|name". The code becomes the item value and
                     // the name the shown text. Entries without exactly one '|' are skipped.
-                    string[] items = languages[i].Split('|');
-                    if ((items != null) && (items.Length == 2))
+                    string[] values = languages[i].Split('|');
+                    if ((values != null) && (values.Length == 2))
                     {
                         // From and To each get their own Item instance, even though both hold the
                         // same text and value.
-                        StedySoft.SenseSDK.SensePanelComboItem.Item fromItItem = new StedySoft.SenseSDK.SensePanelComboItem.Item(items[1], items[0]);
-                        StedySoft.SenseSDK.SensePanelComboItem.Item toItItem = new StedySoft.SenseSDK.SensePanelComboItem.Item(items[1], items[0]);
+                        StedySoft.SenseSDK.SensePanelComboItem.Item fromLanguageItem = new StedySoft.SenseSDK.SensePanelComboItem.Item(values[1], values[0]);
+                        StedySoft.SenseSDK.SensePanelComboItem.Item toLanguageItem = new StedySoft.SenseSDK.SensePanelComboItem.Item(values[1], values[0]);
 
                         // Because of the else-if, a code equal to both saved defaults is selected
                         // only in From.
-                        if (items[0].Equals(this.FormMainSenseUI.TranslatorOptions.DefaultFromLang))
+                        if (values[0].Equals(this.FormMainSenseUI.TranslatorOptions.DefaultFromLang))
                         {
-                            defaultFrom = fromItItem;
+                            defaultFrom = fromLanguageItem;
                             this.Invoke(new SetSelectComboItemThreadDelegate(SetSelectComboItemThread), defaultFrom, senseComboxFrom);
                         }
-                        else if (items[0].Equals(this.FormMainSenseUI.TranslatorOptions.DefaultToLang))
+                        else if (values[0].Equals(this.FormMainSenseUI.TranslatorOptions.DefaultToLang))
                         {
-                            defaultTo = toItItem;
+                            defaultTo = toLanguageItem;
                             this.Invoke(new SetSelectComboItemThreadDelegate(SetSelectComboItemThread), defaultTo, senseComboxTo);
                         }
 
                         if (fromItem == null)
                         {
-                            fromItem = fromItItem;
+                            fromItem = fromLanguageItem;
                         }
                         if (toItem == null)
                         {
-                            toItem = toItItem;
+                            toItem = toLanguageItem;
                         }
 
-                        this.Invoke(new AddComboItemThreadDelegate(AddComboItemThread), fromItItem, senseComboxFrom);
-                        this.Invoke(new AddComboItemThreadDelegate(AddComboItemThread), toItItem, senseComboxTo);
+                        this.Invoke(new AddComboItemThreadDelegate(AddComboItemThread), fromLanguageItem, senseComboxFrom);
+                        this.Invoke(new AddComboItemThreadDelegate(AddComboItemThread), toLanguageItem, senseComboxTo);
 
                     }
                 }
